@@ -42,6 +42,74 @@ public class GameTests
         return go;
     }
 
+
+    private static Player Group
+    {
+        get { return GameSystem.Instance.Player; }
+    }
+
+    private void ToMain()
+    {
+        Run("wait 2.1", "click StartButton", "wait 4.1");
+    }
+
+    private static List<Bullet> Bullets()
+    {
+        return Engine.Live().Select(go => go.GetComponent<Bullet>()).Where(b => b != null).ToList();
+    }
+
+    // Runs frame by frame and sends each new bullet out of the band, where the game destroys it.
+    private void Calm(float seconds)
+    {
+        for (int i = 0; i < Math.Round(seconds / Engine.FrameTime); ++i)
+        {
+            Bullets().ForEach(b => b.transform.position = new Vector3(0, 6, 0));
+            Run("wait 0.02");
+        }
+    }
+
+    private string TouchHeart()
+    {
+        while (!GameSystem.Instance.Heart.IsActive)
+        {
+            Calm(0.02f);
+        }
+        GameSystem.Instance.Heart.transform.position = Group.transform.position;
+        return Run("wait 0.02");
+    }
+
+    private void FillEnergy()
+    {
+        while (!GameSystem.Instance.PlayerEnergy.IsMax)
+        {
+            TouchHeart();
+            Calm(0.02f);
+        }
+    }
+
+    private string MoveTo(Vector2 target)
+    {
+        Vector2 drag = (target - (Vector2)Group.transform.position) * (1.0f / 1.5f);
+        return Run(FormattableString.Invariant($"drag 0 0 {drag.x} {drag.y}"));
+    }
+
+    // Steps back to the centre, then into the door.
+    private string TouchDoor()
+    {
+        MoveTo(Vector2.zero);
+        return MoveTo(((Vector2)Find("Door").transform.position).normalized * 1.5f);
+    }
+
+    private static Vector2 InFrontOfDoor
+    {
+        get { return ((Vector2)Find("Door").transform.position).normalized * 3.2f; }
+    }
+
+    private static string Tips()
+    {
+        return string.Concat(Find("Tips").transform.children.Select(t => t.gameObject).Where(go => go.activeSelf).Select(go => go.GetComponentInChildren<UnityEngine.UI.Text>().text));
+    }
+
     [Fact]
     public void TitleDoorTakesOneClickAfterTwoSecondsThenMainLoadsWithMusic()
     {
@@ -59,5 +127,162 @@ public class GameTests
         said = Run("wait 0.2");
         Assert.Equal("[scene] Main loads\n[sound] bgm plays, volume 1\n", said.Replace("\r", ""));
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameSystem>());
+    }
+
+    [Fact]
+    public void StartGuideShowsEachPictureTwoSecondsThenHides()
+    {
+        ToMain();
+        Assert.True(Find("Guide1").activeSelf);
+        Assert.False(Find("Guide2").activeSelf);
+        Run("wait 2");
+        Assert.False(Find("Guide1").activeSelf);
+        Assert.True(Find("Guide2").activeSelf);
+        Run("wait 2");
+        Assert.False(Find("StartGuide").activeSelf);
+    }
+
+    [Fact]
+    public void DragMovesTheGroupWithinItsReachAndIgnoresASecondPointer()
+    {
+        ToMain();
+        Run("drag 0 0 0.4 0.2");
+        Assert.Equal(0.6f, Group.transform.position.x, 3);
+        Assert.Equal(0.3f, Group.transform.position.y, 3);
+        Run("drag 0 0 1 0");
+        Assert.Equal(1.8f, Group.transform.position.magnitude, 3);
+        Run("key W", "drag 0 0 0.1 0");
+        Assert.Equal(1.5f, Group.transform.position.magnitude, 3);
+
+        Host.Send<UnityEngine.EventSystems.IPointerDownHandler>(5, Vector2.zero, (h, e) => h.OnPointerDown(e));
+        Vector3 held = Group.transform.position;
+        Run("drag 0 0 -1 0");
+        Assert.Equal(held, Group.transform.position);
+    }
+
+    [Fact]
+    public void HeartRaisesEnergyShowsTheBarFiresAndComesBackBehindTheGroup()
+    {
+        ToMain();
+        MoveTo(new Vector2(1, 0));
+        Calm(2.1f);
+        Heart heart = GameSystem.Instance.Heart;
+        int before = GameSystem.Instance.PlayerEnergy.Value;
+        string said = TouchHeart();
+        Assert.InRange(GameSystem.Instance.PlayerEnergy.Value - before, 10, 29);
+        Assert.Contains("[sound] add, volume 0.1", said);
+        Assert.True(Find("PlayerEnergyBar/Bar").activeSelf);
+        Assert.False(heart.IsActive);
+        Assert.False(Find("Heart/Appearance").activeSelf);
+        Assert.InRange(Bullets().Count, 1, 3);
+
+        Calm(0.96f);
+        Assert.False(heart.IsActive);
+        Calm(1.04f);
+        Assert.True(heart.IsActive);
+        Assert.False(Find("PlayerEnergyBar/Bar").activeSelf);
+        Assert.True(heart.transform.position.x < 0);
+    }
+
+    [Fact]
+    public void FullEnergyMakesTheMembersSmileAndBulletsNeverPassSix()
+    {
+        ToMain();
+        Run("key W");
+        MoveTo(new Vector2(1, 0));
+        for (int fired = 0; !GameSystem.Instance.PlayerEnergy.IsMax || fired < 7; fired = Bullets().Count + 1)
+        {
+            Run("wait 2.02");
+            GameSystem.Instance.Heart.transform.position = Group.transform.position;
+            Run("wait 0.02");
+            Assert.InRange(Bullets().Count, Math.Min(fired, 6), 6);
+            // Parked inside the band, away from the group, the bullets stay alive.
+            Bullets().ForEach(b => { b.transform.position = new Vector3(-2.9f, 4.9f, 0); b.GetComponent<Rigidbody2D>().velocity = Vector2.zero; });
+        }
+        Assert.All(Group.Roles, r => Assert.Equal("smile", r.gameObject.GetComponentInChildren<SpriteRenderer>().sprite.name));
+        Assert.True(Find("PlayerEnergyBar/MaxEffect").activeSelf);
+        Assert.Contains("可以<size=120><color=yellow>开门</color></size>啦！", Tips());
+    }
+
+    [Fact]
+    public void BulletsSpinFlyToATargetAndCostTheFirstMember()
+    {
+        ToMain();
+        Run("key W", "key W");
+        MoveTo(new Vector2(1, 0));
+        TouchHeart();
+        Bullet bullet = Bullets()[0];
+        Vector2 from = bullet.transform.position, velocity = bullet.GetComponent<Rigidbody2D>().velocity;
+        Assert.True(Math.Abs(from.y) > 4);
+        float toGroup = Math.Abs(Cross(velocity.normalized, (Vector2)Group.transform.position - from));
+        float toCentre = Math.Abs(Cross(velocity.normalized, Vector2.zero - from));
+        Assert.True(Math.Min(toGroup, toCentre) < 0.01f);
+        Quaternion turned = bullet.transform.rotation;
+        Run("wait 0.02");
+        Assert.NotEqual(turned, bullet.transform.rotation);
+
+        Bullets().Skip(1).ToList().ForEach(b => b.transform.position = new Vector3(0, 6, 0));
+        Role first = Group.Roles[0];
+        bullet.transform.position = first.transform.position;
+        bullet.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        string said = Run("wait 0.04");
+        Assert.Empty(Bullets());
+        Assert.False(first.IsOwn);
+        Assert.Equal(2, Group.Roles.Count);
+        Assert.Null(first.transform.parent);
+        Assert.InRange(first.transform.position.magnitude, 3.0f, 3.5f);
+        Assert.NotEqual(new Vector3(0, 0, -10), Camera.main.transform.position);
+        Assert.Contains("[sound] hit, volume 0.1", said);
+        Run("wait 0.2");
+        Assert.Equal(new Vector3(0, 0, -10), Camera.main.transform.position);
+        Assert.Contains(Engine.Live(), go => go.name == "HitEffect(Clone)");
+        Run("wait 2");
+        Assert.DoesNotContain(Engine.Live(), go => go.name == "HitEffect(Clone)");
+    }
+
+    private static float Cross(Vector2 a, Vector2 b)
+    {
+        return a.x * b.y - a.y * b.x;
+    }
+
+    [Fact]
+    public void DoorOpensWithFullEnergyAndLetsInTheFriendInFront()
+    {
+        ToMain();
+        Quaternion turned = Find("HomeRing").transform.rotation;
+        TouchDoor();
+        Assert.NotEqual(turned, Find("HomeRing").transform.rotation);
+        Assert.Contains("还不够", Tips());
+
+        FillEnergy();
+        List<Role> waiting = GameSystem.Instance.RoleSystem.Roles.Where(r => !r.IsOwn).ToList();
+        waiting[0].transform.position = InFrontOfDoor;
+        waiting[1].transform.position = InFrontOfDoor * -1.0f;
+        TouchDoor();
+        Assert.True(Find("Door").GetComponent<Animator>().parameters["IsOpen"]);
+        Assert.True(Find("Door/DoorOpenEffect").activeSelf);
+        Assert.Equal(0, GameSystem.Instance.PlayerEnergy.Value);
+        turned = Find("HomeRing").transform.rotation;
+        Calm(0.9f);
+        Assert.False(waiting[0].IsOwn);
+        Calm(0.2f);
+        Assert.True(waiting[0].IsOwn);
+        Assert.Equal(turned, Find("HomeRing").transform.rotation);
+        Calm(1);
+        Assert.False(Find("Door").GetComponent<Animator>().parameters["IsOpen"]);
+        Assert.NotEqual(turned, Find("HomeRing").transform.rotation);
+
+        FillEnergy();
+        waiting[1].transform.position = InFrontOfDoor * -1.0f;
+        TouchDoor();
+        Calm(1.1f);
+        Assert.Contains("门外好像没有人……", Tips());
+        Assert.Equal(2, Group.Roles.Count);
+
+        Run("key W");
+        Calm(0.9f);
+        Assert.DoesNotContain("外面好像还有人", Tips());
+        Calm(0.2f);
+        Assert.Contains("外面好像还有人", Tips());
     }
 }
