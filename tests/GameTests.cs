@@ -42,7 +42,6 @@ public class GameTests
         return go;
     }
 
-
     private static Player Group
     {
         get { return GameSystem.Instance.Player; }
@@ -59,32 +58,53 @@ public class GameTests
     }
 
     // Runs frame by frame and sends each new bullet out of the band, where the game destroys it.
-    private void Calm(float seconds)
+    private string Calm(float seconds)
     {
+        string said = "";
         for (int i = 0; i < Math.Round(seconds / Engine.FrameTime); ++i)
         {
             Bullets().ForEach(b => b.transform.position = new Vector3(0, 6, 0));
-            Run("wait 0.02");
+            said += Run("wait 0.02");
         }
+        return said;
     }
 
-    private string TouchHeart()
+    // The heart is back within 2 s.
+    private void WaitForHeart()
     {
-        while (!GameSystem.Instance.Heart.IsActive)
+        for (int i = 0; i < 110 && !GameSystem.Instance.Heart.IsActive; ++i)
         {
             Calm(0.02f);
         }
-        GameSystem.Instance.Heart.transform.position = Group.transform.position;
+        Assert.True(GameSystem.Instance.Heart.IsActive);
+    }
+
+    private string TouchHeart(Component by = null)
+    {
+        WaitForHeart();
+        GameSystem.Instance.Heart.transform.position = (by ?? Group).transform.position;
         return Run("wait 0.02");
     }
 
+    // At the centre, out of the turning door's way.
     private void FillEnergy()
     {
-        while (!GameSystem.Instance.PlayerEnergy.IsMax)
+        MoveTo(Vector2.zero);
+        for (int i = 0; i < 10 && !GameSystem.Instance.PlayerEnergy.IsMax; ++i)
         {
             TouchHeart();
             Calm(0.02f);
         }
+        Assert.True(GameSystem.Instance.PlayerEnergy.IsMax);
+    }
+
+    private void FillStrangerEnergy(Introvert introvert)
+    {
+        for (int i = 0; i < 10 && !GameSystem.Instance.IntrovertEnergy.IsMax; ++i)
+        {
+            TouchHeart(introvert);
+        }
+        Assert.True(GameSystem.Instance.IntrovertEnergy.IsMax);
     }
 
     private string MoveTo(Vector2 target)
@@ -97,12 +117,49 @@ public class GameTests
     private string TouchDoor()
     {
         MoveTo(Vector2.zero);
-        return MoveTo(((Vector2)Find("Door").transform.position).normalized * 1.5f);
+        return MoveTo(DoorDirection * 1.5f);
     }
 
-    private static Vector2 InFrontOfDoor
+    private static Vector2 DoorDirection
     {
-        get { return ((Vector2)Find("Door").transform.position).normalized * 3.2f; }
+        get { return ((Vector2)Find("Door").transform.position).normalized; }
+    }
+
+    private static string Sprite(string path)
+    {
+        return Find(path).GetComponent<SpriteRenderer>().sprite.name;
+    }
+
+    private static void Park(Bullet bullet)
+    {
+        bullet.transform.position = new Vector3(-2.9f, 4.9f, 0);
+        bullet.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+    }
+
+    // With the group full, the door shows the stranger outside.
+    private Introvert StrangerOutside()
+    {
+        ToMain();
+        Run("key W", "key W");
+        FillEnergy();
+        TouchDoor();
+        Calm(1.1f);
+        return GameSystem.Instance.IntrovertSystem.Introvert;
+    }
+
+    // The door opened again with the stranger in front brings it home. The heart is put far out
+    // across from the group: the stranger's spot at home is kept 1.5 from both (after 100 misses
+    // the game takes the last try, which may touch the group), and it drifts toward the heart for
+    // seconds without reaching it.
+    private void BringStrangerHome(Introvert introvert)
+    {
+        Calm(1);
+        FillEnergy();
+        WaitForHeart();
+        GameSystem.Instance.Heart.transform.position = DoorDirection * -8.0f;
+        introvert.transform.position = DoorDirection * 3.2f;
+        TouchDoor();
+        Calm(1.1f);
     }
 
     private static string Tips()
@@ -197,7 +254,7 @@ public class GameTests
             Run("wait 0.02");
             Assert.InRange(Bullets().Count, Math.Min(fired, 6), 6);
             // Parked inside the band, away from the group, the bullets stay alive.
-            Bullets().ForEach(b => { b.transform.position = new Vector3(-2.9f, 4.9f, 0); b.GetComponent<Rigidbody2D>().velocity = Vector2.zero; });
+            Bullets().ForEach(Park);
         }
         Assert.All(Group.Roles, r => Assert.Equal("smile", r.gameObject.GetComponentInChildren<SpriteRenderer>().sprite.name));
         Assert.True(Find("PlayerEnergyBar/MaxEffect").activeSelf);
@@ -256,8 +313,8 @@ public class GameTests
 
         FillEnergy();
         List<Role> waiting = GameSystem.Instance.RoleSystem.Roles.Where(r => !r.IsOwn).ToList();
-        waiting[0].transform.position = InFrontOfDoor;
-        waiting[1].transform.position = InFrontOfDoor * -1.0f;
+        waiting[0].transform.position = DoorDirection * 3.2f;
+        waiting[1].transform.position = DoorDirection * -3.2f;
         TouchDoor();
         Assert.True(Find("Door").GetComponent<Animator>().parameters["IsOpen"]);
         Assert.True(Find("Door/DoorOpenEffect").activeSelf);
@@ -273,7 +330,7 @@ public class GameTests
         Assert.NotEqual(turned, Find("HomeRing").transform.rotation);
 
         FillEnergy();
-        waiting[1].transform.position = InFrontOfDoor * -1.0f;
+        waiting[1].transform.position = DoorDirection * -3.2f;
         TouchDoor();
         Calm(1.1f);
         Assert.Contains("门外好像没有人……", Tips());
@@ -284,5 +341,140 @@ public class GameTests
         Assert.DoesNotContain("外面好像还有人", Tips());
         Calm(0.2f);
         Assert.Contains("外面好像还有人", Tips());
+    }
+
+    [Fact]
+    public void ShyStrangerShowsOutsideComesHomeAndFillsItsEnergyFromHearts()
+    {
+        Introvert introvert = StrangerOutside();
+        Assert.True(Find("Introvert/Appearance").activeSelf);
+        Assert.Equal("outside", Sprite("Introvert/Appearance"));
+        Assert.InRange(introvert.transform.position.magnitude, 3.0f, 3.5f);
+
+        BringStrangerHome(introvert);
+        Assert.True(introvert.IsInHome);
+        Assert.Equal("inHome", Sprite("Introvert/Appearance"));
+        Assert.Contains("不要靠他太近", Tips());
+        int frames = 0;
+        for (; frames < 310 && Bullets().Count == 0; ++frames)
+        {
+            Run("wait 0.02");
+        }
+        Assert.InRange(frames, 1, 309);
+
+        IntrovertEnergy energy = GameSystem.Instance.IntrovertEnergy;
+        int before = energy.Value;
+        string said = TouchHeart(introvert);
+        Assert.InRange(energy.Value - before, 10, 29);
+        Assert.True(Find("IntrovertEnergyBar/Bar").activeSelf);
+        Assert.Contains("[sound] add, volume 0.1", said);
+        WaitForHeart();
+        Vector2 toHeart = GameSystem.Instance.Heart.transform.position - introvert.transform.position;
+        Assert.True(Vector2.Distance(toHeart.normalized * 1.0f, introvert.GetComponent<Rigidbody2D>().velocity) < 0.01f);
+        FillStrangerEnergy(introvert);
+        Assert.Equal("smile", Sprite("Introvert/Appearance"));
+        Assert.Equal(Vector2.zero, introvert.GetComponent<Rigidbody2D>().velocity);
+        Assert.Contains("推开门", Tips());
+        Calm(0.1f);
+        for (int i = 0; i < 310; ++i)
+        {
+            Run("wait 0.02");
+            Assert.Empty(Bullets());
+        }
+    }
+
+    [Fact]
+    public void ShyStrangerSpeedsUpOnABulletAndLeavesWhenTouchedOrWhenAMemberIsLost()
+    {
+        Introvert introvert = StrangerOutside();
+        BringStrangerHome(introvert);
+        // The first bullet of the auto-fire is put on the stranger, on its way to the heart.
+        Bullet bullet = null;
+        for (int i = 0; i < 310 && bullet == null; ++i)
+        {
+            Run("wait 0.02");
+            bullet = Bullets().FirstOrDefault();
+        }
+        Bullets().ForEach(Park);
+        bullet.transform.position = introvert.transform.position;
+        Run("wait 0.02");
+        Assert.True(introvert.IsInRapidState);
+        Assert.Equal(3.0f, introvert.GetComponent<Rigidbody2D>().velocity.magnitude, 3);
+        Calm(5.1f);
+        Assert.False(introvert.IsInRapidState);
+
+        introvert.transform.position = Group.transform.position;
+        Run("wait 0.02");
+        Assert.False(introvert.IsInHome);
+        Assert.Equal("outside", Sprite("Introvert/Appearance"));
+        Assert.InRange(introvert.transform.position.magnitude, 3.0f, 3.5f);
+
+        Run("key S");
+        Assert.False(Find("Introvert/Appearance").activeSelf);
+        Assert.False(GameSystem.Instance.IntrovertSystem.IsActive);
+    }
+
+    [Fact]
+    public void OpeningTheDoorWithTheStrangersEnergyFullWinsTheGame()
+    {
+        Introvert introvert = StrangerOutside();
+        BringStrangerHome(introvert);
+        FillStrangerEnergy(introvert);
+        introvert.transform.position = DoorDirection * -1.3f;
+        FillEnergy();
+        TouchHeart();
+        Bullets().ForEach(Park);
+        introvert.transform.position = DoorDirection * -1.3f;
+        TouchDoor();
+        string said = Run("wait 1.1");
+        Assert.Contains("游戏胜利！", said);
+        Assert.Empty(Bullets());
+        Assert.False(Find("Heart").activeSelf);
+        Assert.False(Find("Door").activeSelf);
+        Assert.All(Group.Roles, r => Assert.Equal("smile", r.gameObject.GetComponentInChildren<SpriteRenderer>().sprite.name));
+        Assert.True(Find("Home").GetComponent<Animator>().enabled);
+        Vector3 at = Group.transform.position;
+        Run("drag 0 0 -1 0");
+        Assert.Equal(at, Group.transform.position);
+
+        Run("wait 1.8");
+        Assert.False(Find("GameWin/Window").activeSelf);
+        Run("wait 0.2");
+        Assert.True(Find("GameWin/Window").activeSelf);
+        Assert.False(Find("WinText").activeSelf);
+        Run("wait 3");
+        Assert.True(Find("WinText").activeSelf);
+
+        Run("click ExitButton");
+        Assert.True(Engine.Quit);
+        said = Run("click WinRestartButton");
+        Assert.Equal("[scene] Main loads\n[sound] btn, volume 1\n", said.Replace("\r", ""));
+        Assert.True(Find("Heart").activeSelf);
+        Assert.Single(Group.Roles);
+    }
+
+    [Fact]
+    public void LosingTheLastMemberEndsTheGameAndRestartBringsTheMusicBack()
+    {
+        ToMain();
+        string said = Run("key S");
+        Assert.Contains("游戏结束！\n[sound] bgm stops", said.Replace("\r", ""));
+        Assert.True(Find("GameOverWindow/Window").activeSelf);
+        said = Run("click RestartButton");
+        Assert.Equal("[scene] Main loads\n[sound] bgm plays, volume 1\n", said.Replace("\r", ""));
+        Run("wait 0.02");
+        Assert.False(Find("GameOverWindow/Window").activeSelf);
+        Assert.Single(Group.Roles);
+    }
+
+    [Fact]
+    public void KeyWBringsAFriendInAndKeySSendsOneOut()
+    {
+        ToMain();
+        Run("key W");
+        Assert.Equal(2, Group.Roles.Count);
+        Run("key S");
+        Assert.Single(Group.Roles);
+        Assert.Equal(2, GameSystem.Instance.RoleSystem.Roles.Count(r => !r.IsOwn));
     }
 }
