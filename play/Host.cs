@@ -86,7 +86,7 @@ public static class Host
 
     private static void Click(string name)
     {
-        Button button = Engine.Live().Where(go => go.activeInHierarchy && go.name == name).Select(go => go.GetComponent<Button>()).FirstOrDefault(b => !(b is null) && b.enabled);
+        Button button = Engine.Active<Button>().FirstOrDefault(b => b.enabled && b.name == name);
         if (button is null)
         {
             Console.WriteLine($"no active button {name}");
@@ -101,7 +101,7 @@ public static class Host
     public static void Send<T>(int pointerId, Vector2 position, Action<T, PointerEventData> send)
     {
         var data = new PointerEventData { pointerId = pointerId, position = position };
-        foreach (var handler in Engine.Live().Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<Behaviour>().Where(b => b.enabled).OfType<T>().ToList())
+        foreach (var handler in Engine.Active<Behaviour>().Where(b => b.enabled).OfType<T>().ToList())
         {
             send(handler, data);
         }

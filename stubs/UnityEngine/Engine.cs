@@ -152,6 +152,14 @@ namespace UnityEngine
             return objects.ToList();
         }
 
+        /// <summary>
+        /// The components of type T on live, active objects.
+        /// </summary>
+        public static IEnumerable<T> Active<T>()
+        {
+            return Live().Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<T>();
+        }
+
         public static List<GameObject> Roots()
         {
             return objects.Where(go => go.transform.parent is null).ToList();

@@ -74,7 +74,7 @@ namespace UnityEngine
         /// </summary>
         public static Camera main
         {
-            get { return Engine.Live().Where(go => go.activeInHierarchy && go.tag == "MainCamera").Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => !(c is null)); }
+            get { return Engine.Active<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); }
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position)

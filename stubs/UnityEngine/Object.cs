@@ -94,7 +94,7 @@ namespace UnityEngine
             GameObject copy = CloneTree(original, map);
             copy.name = original.name + "(Clone)";
             copy.transform.Attach(parent);
-            foreach (var pair in map.ToList())
+            foreach (var pair in map)
             {
                 if (pair.Key is Component from && !(from is Transform))
                 {
@@ -166,7 +166,7 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return Engine.Live().Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<T>().FirstOrDefault();
+            return Engine.Active<T>().FirstOrDefault();
         }
     }
 

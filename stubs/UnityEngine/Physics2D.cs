@@ -78,7 +78,7 @@ namespace UnityEngine
 
         private static List<CircleCollider2D> Colliders()
         {
-            return Engine.Live().Where(go => go.activeInHierarchy).SelectMany(go => go.components).OfType<CircleCollider2D>().Where(c => c.enabled).ToList();
+            return Engine.Active<CircleCollider2D>().Where(c => c.enabled).ToList();
         }
 
         private static bool Alive(Collider2D c)
@@ -88,7 +88,7 @@ namespace UnityEngine
 
         internal static void Simulate(float deltaTime)
         {
-            foreach (var body in Engine.Live().Where(go => go.activeInHierarchy).Select(go => go.GetComponent<Rigidbody2D>()).Where(b => !(b is null)))
+            foreach (var body in Engine.Active<Rigidbody2D>())
             {
                 body.position = body.target ?? (body.position + body.velocity * deltaTime);
                 body.target = null;
