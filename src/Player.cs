@@ -86,9 +86,7 @@ public class Player : MonoBehaviour {
     /// </summary>
     private Vector2[] CreateAllPos(int num) {
         Vector2[] posArray = new Vector2[num];
-        // Integer division: with 3 members each step is 120 degrees; with 7 it is 51, leaving a
-        // small gap.
-        int eachAngle = 360 / num;
+        float eachAngle = 360f / num;
         Vector3 temp = Vector3.right * roleToCenterDistance;
         for (int i = 0; i < num; i++) {
             posArray[i] = Quaternion.AngleAxis(eachAngle * i, Vector3.forward) * temp;
