@@ -46,10 +46,10 @@ public class Bullet : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        Rigidbody2D temp = collision.attachedRigidbody;
-        if (temp != null)
+        Rigidbody2D hitRigidbody = collision.attachedRigidbody;
+        if (hitRigidbody != null)
         {
-            var player = temp.GetComponent<Player>();
+            var player = hitRigidbody.GetComponent<Player>();
             if (player != null)
             {
                 // Bullets pass harmlessly through a player with no companions; otherwise the first

@@ -34,10 +34,10 @@ public class Door : MonoBehaviour
 
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        Rigidbody2D temp = collision.attachedRigidbody;
-        if (temp != null)
+        Rigidbody2D hitRigidbody = collision.attachedRigidbody;
+        if (hitRigidbody != null)
         {
-            var energy = temp.GetComponent<PlayerEnergy>();
+            var energy = hitRigidbody.GetComponent<PlayerEnergy>();
             if (energy != null)
             {
                 // Energy is spent only when a new opening starts; touching the door while it is

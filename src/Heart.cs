@@ -64,11 +64,11 @@ public class Heart : MonoBehaviour
             return;
         }
 
-        Rigidbody2D temp = collision.attachedRigidbody;
-        if (temp != null)
+        Rigidbody2D hitRigidbody = collision.attachedRigidbody;
+        if (hitRigidbody != null)
         {
             // Tag is checked on the attached rigidbody, not the collider.
-            if (temp.CompareTag("Player"))
+            if (hitRigidbody.CompareTag("Player"))
             {
                 if (PlayerHitHeartEvent != null)
                 {
