@@ -87,9 +87,9 @@ public class Player : MonoBehaviour {
     private Vector2[] CreateAllPos(int num) {
         Vector2[] posArray = new Vector2[num];
         float eachAngle = 360f / num;
-        Vector3 temp = Vector3.right * roleToCenterDistance;
+        Vector3 firstPos = Vector3.right * roleToCenterDistance;
         for (int i = 0; i < num; i++) {
-            posArray[i] = Quaternion.AngleAxis(eachAngle * i, Vector3.forward) * temp;
+            posArray[i] = Quaternion.AngleAxis(eachAngle * i, Vector3.forward) * firstPos;
         }
         return posArray;
     }

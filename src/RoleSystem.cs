@@ -55,7 +55,7 @@ public class RoleSystem : MonoBehaviour {
         roles = new List<Role>();
         // Role 0 starts owned at the origin; the remaining roleNum-1 positions come from
         // CreateRolePos.
-        var cards = CreateRolePos(roleNum - 1);
+        var rolePosList = CreateRolePos(roleNum - 1);
         for (int i = 0; i < roleNum; i++) {
             Role role = GameObject.Instantiate(roleTemplate, this.transform).GetComponent<Role>();
             Vector3 pos;
@@ -64,7 +64,7 @@ public class RoleSystem : MonoBehaviour {
                 pos = Vector3.zero;
                 isOwn = true;
             } else {
-                pos = cards[i - 1];
+                pos = rolePosList[i - 1];
                 isOwn = false;
             }
             role.transform.position = pos;
