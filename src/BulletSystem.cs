@@ -134,7 +134,7 @@ public class BulletSystem : MonoBehaviour
                 // player or the origin.
                 Vector2 dir = (GetBulletTarget() - birthPos).normalized;
 
-                Bullet bullet = Instantiate(bulletTemplate, transform).GetComponent<Bullet>();
+                Bullet bullet = Instantiate(bulletTemplate, transform);
                 bullet.transform.position = birthPos;
                 bullet.Init(this, dir, speed, size);
                 bullets.Add(bullet);

@@ -42,7 +42,7 @@ public class Player : MonoBehaviour {
         }
     }
     private void ShowGetIntrovertTips() {
-        TipsSystem.Instance.ShowTips($"外面好像还有人，<size=120><color=yellow>把门打开</color></size>吧。");
+        TipsSystem.Instance.ShowTips("外面好像还有人，<size=120><color=yellow>把门打开</color></size>吧。");
     }
     public void RemoveRole(Role role) {
         if (roles.Contains(role)) {

@@ -57,7 +57,7 @@ public class RoleSystem : MonoBehaviour {
         // CreateRolePos.
         var rolePosList = CreateRolePos(roleNum - 1);
         for (int i = 0; i < roleNum; i++) {
-            Role role = GameObject.Instantiate(roleTemplate, this.transform).GetComponent<Role>();
+            Role role = GameObject.Instantiate(roleTemplate, this.transform);
             Vector3 pos;
             bool isOwn;
             if (i == 0) {

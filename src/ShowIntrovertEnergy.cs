@@ -43,8 +43,8 @@ public class ShowIntrovertEnergy : MonoBehaviour {
         AudioClip sound = addValueSound;
         if (value == 100) {
             // Toggling off then on restarts the effect even if it is still active.
-            maxValueEffect.gameObject.SetActive(false);
-            maxValueEffect.gameObject.SetActive(true);
+            maxValueEffect.SetActive(false);
+            maxValueEffect.SetActive(true);
             sound = maxValueSound;
             TipsSystem.Instance.ShowTips("<size=120><color=yellow>推开门</color></size>，与世界相连。");
         }

@@ -43,8 +43,8 @@ public class ShowPlayerEnergy : MonoBehaviour {
         AudioClip sound = addValueSound;
         if (value == 100) {
             // Off then on replays the effect even while it is still showing.
-            maxValueEffect.gameObject.SetActive(false);
-            maxValueEffect.gameObject.SetActive(true);
+            maxValueEffect.SetActive(false);
+            maxValueEffect.SetActive(true);
             sound = maxValueSound;
             TipsSystem.Instance.ShowTips("可以<size=120><color=yellow>开门</color></size>啦！");
         }

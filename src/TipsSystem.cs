@@ -19,7 +19,7 @@ public class TipsSystem : MonoBehaviour
     {
         // Clones go under the template's parent so they share its layout; nothing here removes
         // them.
-        GameObject go = Instantiate(tipTemplate.gameObject, tipTemplate.transform.parent);
+        GameObject go = Instantiate(tipTemplate, tipTemplate.transform.parent);
         go.GetComponentInChildren<Text>().text = content;
         go.SetActive(true);
     }
