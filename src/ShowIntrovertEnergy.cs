@@ -35,13 +35,13 @@ public class ShowIntrovertEnergy : MonoBehaviour {
     /// Zero marks a reset, which must not flash the bar or play a sound.
     /// </summary>
     private void OnValueChanged(int value) {
-        if (value == 0)
+        if (value == IntrovertEnergy.MinValue)
             return;
-        // Assumes the 0 to 100 range: 45 fills the bar to 0.45.
-        barImg.fillAmount = value / 100f;
+        // The bar fills by the share of MaxValue: 45 fills it to 0.45.
+        barImg.fillAmount = value / (float)IntrovertEnergy.MaxValue;
         Show();
         AudioClip sound = addValueSound;
-        if (value == 100) {
+        if (value == IntrovertEnergy.MaxValue) {
             // Toggling off then on restarts the effect even if it is still active.
             maxValueEffect.SetActive(false);
             maxValueEffect.SetActive(true);

@@ -35,13 +35,13 @@ public class ShowPlayerEnergy : MonoBehaviour {
     /// A reset to 0 is skipped so no bar or sound appears.
     /// </summary>
     private void OnValueChanged(int value) {
-        if (value == 0)
+        if (value == PlayerEnergy.MinValue)
             return;
-        // Fill follows the 0 to 100 range: 60 gives 0.6.
-        barImg.fillAmount = value / 100f;
+        // Fill is the share of MaxValue: 60 gives 0.6.
+        barImg.fillAmount = value / (float)PlayerEnergy.MaxValue;
         Show();
         AudioClip sound = addValueSound;
-        if (value == 100) {
+        if (value == PlayerEnergy.MaxValue) {
             // Off then on replays the effect even while it is still showing.
             maxValueEffect.SetActive(false);
             maxValueEffect.SetActive(true);
